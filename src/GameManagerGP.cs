@@ -128,9 +128,7 @@ public class GameManagerGP : MonoBehaviour {
 		// objective text or timer entry of its own.
 		if (PlayerPrefs.GetInt("unlocklevel", 0) == 10) 
 		{
-			// The int overload of Random.Range excludes its max, so this picks skybox 0..8 and
-			// never 9.
-			RenderSettings.skybox = SkyboxMaterials [Random.Range (0, 9)];
+			RenderSettings.skybox = SkyboxMaterials [Random.Range (0, 10)];
 			StartMissionText.text = "Collect as many coins as you can and get reward.";
 			HealthSlider.GetComponent<Slider> ().maxValue = 30;
 			HealthSlider.value = 30;
@@ -175,9 +173,30 @@ public class GameManagerGP : MonoBehaviour {
 			// coroutines can be started during the 1.5 s wait.
 			StartCoroutine (PanelDelay());
 		}
-		// Running out of health ends the race the same way as running out of time.
+		if (TimeCheckRewardedVideo && MyTimer <= 15 && !GameCompletePanel.activeInHierarchy) {
+			ShowRewardedVideo (TimeRewardRewardedVideo);
+		}
+		// Running out of health ends the race the same way as running out of time, once its
+		// reward has been offered.
 		if (HealthSlider.value <= 0 && !GameCompletePanel.activeInHierarchy) {
-			StartCoroutine (PanelDelay());
+			if (HealthCheckRewardedVideo) {
+				ShowRewardedVideo (HealthRewardRewardedVideo);
+			} else {
+				StartCoroutine (PanelDelay());
+			}
+		}
+	}
+	/// <summary>
+	/// Offers a reward: freezes the game and mutes everything under its panel.
+	/// </summary>
+	void ShowRewardedVideo(GameObject rewardedVideo)
+	{
+		rewardedVideo.SetActive (true);
+		Time.timeScale = 0;
+		AudioSource[] audioSourceObjects = FindObjectsOfType<AudioSource>();
+		foreach (var audioSource in audioSourceObjects)
+		{
+			audioSource.mute = true;// mute the audio
 		}
 	}
 	/// <summary>
@@ -235,6 +254,9 @@ public class GameManagerGP : MonoBehaviour {
 	{
 		Time.timeScale = 1;
 		StartPanel.SetActive (false);
+		if (PlayerPrefs.GetInt ("demo", 0) == 0) {
+			StartCoroutine (DemoRaceRoutine ());
+		}
 	}
 	/// <summary>
 	/// Health reward refills the slider to its max (30 as set in Start). The check flag is set
