@@ -62,7 +62,7 @@ public static class Host
 		var health = GameObject.FindObjectsOfType<Slider>().FirstOrDefault();
 		return $"scene {Engine.scene}, time scale {Time.timeScale}, sound {(GameObject.FindObjectsOfType<AudioSource>().All(s => s.mute) ? "muted" : "on")}"
 			+ (health == null ? "" : $", health {health.value} of {health.maxValue}, skybox {RenderSettings.skybox?.name}")
-			+ "\n  shown: " + string.Join(", ", shown.Select(o => o.name))
+			+ "\n  shown: " + string.Join(", ", shown.Select(o => o.GetComponent<Image>() is Image icon ? $"{o.name} ({icon.sprite?.name})" : o.name))
 			+ "\n  texts: " + string.Join(", ", shown.Where(o => o.GetComponent<Text>() != null).Select(o => $"{o.name} \"{o.GetComponent<Text>().text}\""))
 			+ "\n  prefs: " + string.Join(", ", new[] { "Sound", "coins", "unlocklevel", "car", "next", "unlock", "level", "demo" }.Select(k => $"{k} {PlayerPrefs.GetInt(k, 0)}"));
 	}
