@@ -124,7 +124,7 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component, new()
 		{
-			var component = new T { gameObject = this, name = name };
+			var component = new T { gameObject = this };
 			components.Add(component);
 			return component;
 		}
