@@ -29,6 +29,8 @@ public class GameManagerGP : MonoBehaviour {
 	public GameObject GameFailPanel;
 	public GameObject StartPanel;
 	public GameObject LoadingPanel;
+	//time scale to go back to when the pause panel closes
+	float PausedTimeScale;
 	//mission text
 	public string[] objectiveTextStrings;
 	//set timers
@@ -47,6 +49,8 @@ public class GameManagerGP : MonoBehaviour {
 	bool TimeCheckRewardedVideo;
 	public GameObject HealthRewardRewardedVideo;
 	bool HealthCheckRewardedVideo;
+	//set when the race fails, so the fail panel is shown once
+	bool RaceFailed;
 	//controllers object
 	public RCC_MobileButtons rccMobileButtonsScript;
 	public GameObject settingsPanel;
@@ -158,19 +162,18 @@ public class GameManagerGP : MonoBehaviour {
 		{
 			if (Input.GetKeyDown (KeyCode.Escape)) {
 				GamePausedPanel.SetActive (true);
+				PausedTimeScale = Time.timeScale;
 				Time.timeScale = 0;
 			}
 		} else if (GamePausedPanel.activeInHierarchy) 
 		{
 			if (Input.GetKeyDown (KeyCode.Escape)) {
 				GamePausedPanel.SetActive (false);
-				Time.timeScale = 1;
+				Time.timeScale = PausedTimeScale;
 			}
 		}
 		// Only the <= 0 test matters here, since it already implies <= 15.
-		if (MyTimer <= 15 && MyTimer <= 0 && !GameCompletePanel.activeInHierarchy) {
-			// This check repeats every frame until timeScale reaches 0, so several PanelDelay
-			// coroutines can be started during the 1.5 s wait.
+		if (MyTimer <= 15 && MyTimer <= 0 && !GameCompletePanel.activeInHierarchy && !RaceFailed) {
 			StartCoroutine (PanelDelay());
 		}
 		if (TimeCheckRewardedVideo && MyTimer <= 15 && !GameCompletePanel.activeInHierarchy) {
@@ -181,7 +184,7 @@ public class GameManagerGP : MonoBehaviour {
 		if (HealthSlider.value <= 0 && !GameCompletePanel.activeInHierarchy) {
 			if (HealthCheckRewardedVideo) {
 				ShowRewardedVideo (HealthRewardRewardedVideo);
-			} else {
+			} else if (!RaceFailed) {
 				StartCoroutine (PanelDelay());
 			}
 		}
@@ -205,6 +208,7 @@ public class GameManagerGP : MonoBehaviour {
 	/// </summary>
 	public IEnumerator PanelDelay()
 	{
+		RaceFailed = true;
 		brake.SetActive(false);
 		Gas.SetActive(false);
 		TimerObject.SetActive(false);
@@ -243,11 +247,12 @@ public class GameManagerGP : MonoBehaviour {
 	public void ResumeButton()
 	{
 		GamePausedPanel.SetActive(false);
-		Time.timeScale = 1;
+		Time.timeScale = PausedTimeScale;
 	}
 	public void PauseGameButton()
 	{
 		GamePausedPanel.SetActive (true);
+		PausedTimeScale = Time.timeScale;
 		Time.timeScale = 0;
 	}
 	public void startButton()

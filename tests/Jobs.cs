@@ -269,6 +269,8 @@ public class Jobs
 	public void EscapeOrPauseButtonPausesAndResumes()
 	{
 		var race = StartRace();
+		Run("esc", "esc");
+		Assert.Equal(0f, Time.timeScale);
 		Run("startButton", "esc");
 		Shown(race.GamePausedPanel);
 		Assert.Equal(0f, Time.timeScale);
@@ -304,6 +306,8 @@ public class Jobs
 		Run("wait 0.4");
 		Shown(race.GameFailPanel);
 		Assert.Equal((0f, true), (Time.timeScale, Muted));
+		Run(byTime ? "My_Rewardtime" : "My_RewardHealth", "wait 2");
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]
