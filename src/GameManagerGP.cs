@@ -23,7 +23,7 @@ public class GameManagerGP : MonoBehaviour {
 	public GameObject CoinsObject;
 	public Text CoinsText;
 	[HideInInspector] public int MyCoins;
-	// panelss 
+	// panels
 	public GameObject GameCompletePanel;
 	public GameObject GamePausedPanel;
 	public GameObject GameFailPanel;
@@ -111,7 +111,7 @@ public class GameManagerGP : MonoBehaviour {
 			{
 				RenderSettings.skybox = SkyboxMaterials [i];
 				StartMissionText.text = objectiveTextStrings [i];
-				HealthSlider.GetComponent<Slider> ().maxValue = 30;
+				HealthSlider.maxValue = 30;
 				HealthSlider.value = 30;
 				MyTimer = setTimer [i];
 				Levels [i].SetActive (true);
@@ -134,7 +134,7 @@ public class GameManagerGP : MonoBehaviour {
 		{
 			RenderSettings.skybox = SkyboxMaterials [Random.Range (0, 10)];
 			StartMissionText.text = "Collect as many coins as you can and get reward.";
-			HealthSlider.GetComponent<Slider> ().maxValue = 30;
+			HealthSlider.maxValue = 30;
 			HealthSlider.value = 30;
 			// A timer of 10000 seconds (about 166 minutes) never effectively runs out, and its
 			// display is hidden.
@@ -270,7 +270,7 @@ public class GameManagerGP : MonoBehaviour {
 	public void My_RewardHealth()
 	{
 		
-		HealthSlider.value = HealthSlider.GetComponent<Slider> ().maxValue;
+		HealthSlider.value = HealthSlider.maxValue;
 		AudioSource[] audioSourceObjects = FindObjectsOfType<AudioSource>();
 		foreach (var audioSource in audioSourceObjects)
 		{
