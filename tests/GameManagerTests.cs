@@ -7,10 +7,10 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job of the two scenes, built and run by the example's host, then the rules they rest on. The engine
+/// One test for each thing the two scenes do, built and run by the example's host, then the rules they rest on. The engine
 /// is static, so these run one at a time.
 /// </summary>
-public class Jobs
+public class GameManagerTests
 {
 	static GameManagerMM Menu => (GameManagerMM)Host.Manager;
 	static GameManagerGP Race => (GameManagerGP)Host.Manager;
